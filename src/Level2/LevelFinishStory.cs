@@ -1,0 +1,79 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Level2
+{
+	public class LevelFinishStory : LevelStoryBase
+	{
+		public ParticleSystem heartParticle;
+		public ParticleSystem flowerParticle;
+
+		protected override void Start ()
+		{
+			base.Start ();
+			OnPlayAnimationCallBack += (arg1, animName) => {
+				if(animName == "41"){
+					heartParticle.Play();
+				}else if(animName == "39"){
+					flowerParticle.Play();
+				}
+			};
+		}
+
+		public override void StartStory ()
+		{
+			base.StartStory ();
+			StartCoroutine (DelayCall (0.2f, StartAnimation));
+		}
+
+		protected override void ReadData ()
+		{
+			base.ReadData ();
+		}
+
+		protected override void OnInteraction (SpriteTouch touch)
+		{
+			base.OnInteraction (touch);
+
+		}
+
+		void StartAnimation ()
+		{
+			ShowArmature ();
+		}
+
+		void ShowArmature ()
+		{
+			StartCoroutine (StartDialogue ());
+		}
+
+		protected override IEnumerator StartDialogue ()
+		{
+			return base.StartDialogue ();
+		}
+
+		protected override void CheckRoleAnimation (SoundTimeLinePlayer.TimeLineData data)
+		{
+			base.CheckRoleAnimation (data);
+
+		}
+
+		public override void Skip ()
+		{
+			base.Skip ();
+		}
+
+		public override void SkipAll ()
+		{
+            
+			base.SkipAll ();
+		}
+
+		protected override void OnStoryFinish ()
+		{
+			base.OnStoryFinish ();
+            
+		}
+
+	}
+}
