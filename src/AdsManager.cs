@@ -307,6 +307,7 @@ public class AdsManager : MonoBehaviour
         ChartboostSDK.Chartboost.didClickInterstitial += cbDidClickInterstitial;
         ChartboostSDK.Chartboost.didCacheInterstitial += cbDidCacheInterstitial;
         ChartboostSDK.Chartboost.shouldDisplayInterstitial += cbShouldDisplayInterstitial;
+        ChartboostSDK.Chartboost.didDisplayInterstitial += cbDidDisplayInterstitial;
     }
 
     private void cbDidInitialize(bool status)

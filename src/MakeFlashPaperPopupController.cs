@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Bone2D;
 using DG.Tweening;
-using ELNODOR.Game;
 using UnityEngine.UI;
 
 public class MakeFlashPaperPopupController : BasePopUp {

@@ -2,10 +2,6 @@ using UnityEngine;
 using Spine;
 using Spine.Unity;
 using System.Collections.Generic;
-using BestHTTP;
-using SimpleJSON;
-using LitJson;
-using AssetBundles;
 using UnityEngine.SceneManagement;
 using System.Reflection;
 

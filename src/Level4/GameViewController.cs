@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using GameDataEditor;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using GameDirector.Doozy.Runtime.Signals;
 namespace Level4{
 	public class LevelFinishStory : LevelStoryBase
 	{

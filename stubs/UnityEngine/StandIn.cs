@@ -76,6 +76,7 @@ namespace UnityEngine
             s_Scenes.Clear();
             s_Touching.Clear();
             PlayerPrefs.s_Values.Clear();
+            AudioListener.pause = false;
             s_PendingScene = null;
             s_MousePressed = s_MouseWasPressed = false;
             s_MouseTarget = null;

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+// The canvas a decorated item is painted on: a material over a render texture.
+public class RenderTexturePainter : MonoBehaviour
+{
+    public bool isInited;
+    public Material canvasMat;
+    public int canvasSize = 512;
+
+    public void Init()
+    {
+        canvasMat = new Material(Shader.Find("Unlit/Transparent"));
+        canvasMat.mainTexture = new RenderTexture(canvasSize, canvasSize, 0);
+        isInited = true;
+    }
+}
