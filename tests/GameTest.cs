@@ -107,6 +107,16 @@ public abstract class GameTest : IDisposable
         return popup;
     }
 
+    // The scene lock's popup prefab (levels 2-6 open behind it; the lock's own test opens it).
+    protected static SceneLockPopUp LockPopup()
+    {
+        return Popup<SceneLockPopUp>("SceneLockPopUp", p =>
+        {
+            p.buyButton = Go<UITouchScale>("Buy", p.container);
+            p.closeButton = Go<UITouchScale>("Close", p.container);
+        });
+    }
+
     // The level UI: hand tips, the tool bar with its slots Tool1..ToolN, the second bar with a <Choice>Icons
     // bar of `icons` icons per choice and its confirm button, the progress indicator.
     protected static T LevelUI<T>(int slots, int icons = 3, params string[] choices) where T : BaseGameUIController

@@ -87,14 +87,4 @@ public class Level5Tests : GameTest
         Assert.True(finale);
         Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
     }
-
-    // The scene lock's popup prefab (the lock's own test opens it).
-    protected static SceneLockPopUp LockPopup()
-    {
-        return Popup<SceneLockPopUp>("SceneLockPopUp", p =>
-        {
-            p.buyButton = Go<UITouchScale>("Buy", p.container);
-            p.closeButton = Go<UITouchScale>("Close", p.container);
-        });
-    }
 }
