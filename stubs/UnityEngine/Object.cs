@@ -136,8 +136,9 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool received = false;
-            foreach (var c in m_Components.ToArray())
-                if (c is MonoBehaviour b && !b.m_Destroyed && StandIn.Call(b, methodName, value, true)) received = true;
+            if (activeInHierarchy) // as Unity: nothing is sent to an inactive object
+                foreach (var c in m_Components.ToArray())
+                    if (c is MonoBehaviour b && !b.m_Destroyed && StandIn.Call(b, methodName, value, true)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
