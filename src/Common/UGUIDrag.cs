@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 // Drags a UI tool with the pointer; BackPosition takes it back where the drag began.
 // A tool whose UIToolCompleteCheck is not touch-enabled, or is a click tool, does not drag.
-public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public enum DragBackEffect { TweenPosition, TweenScale }
 
@@ -33,10 +33,6 @@ public class UGUIDrag : MonoBehaviour, IPointerDownHandler, IBeginDragHandler, I
     void OnDisable()
     {
         m_Dragging = false;
-    }
-
-    public void OnPointerDown(PointerEventData eventData)
-    {
     }
 
     public void OnBeginDrag(PointerEventData eventData)

@@ -184,8 +184,6 @@ namespace UnityEngine
                 StandIn.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -193,6 +191,5 @@ namespace UnityEngine
         [NonSerialized] internal bool m_Awoken, m_Started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { StandIn.StopCoroutines(this); }
     }
 }
