@@ -5,12 +5,11 @@ public class RenderTexturePainter : MonoBehaviour
 {
     public bool isInited;
     public Material canvasMat;
-    public int canvasSize = 512;
 
     public void Init()
     {
         canvasMat = new Material(Shader.Find("Unlit/Transparent"));
-        canvasMat.mainTexture = new RenderTexture(canvasSize, canvasSize, 0);
+        canvasMat.mainTexture = new RenderTexture(512, 512, 0);
         isInited = true;
     }
 }
