@@ -154,27 +154,28 @@ public class ToolTests : GameTest
         void OnClawConfirmed() { Got.Add("confirmed"); }
     }
 
+    // A prefab's pointer wiring: the handle's mouse messages drive its LineDrag.
+    class Handle : MonoBehaviour
+    {
+        void OnMouseDown() { GetComponent<LineDrag>().OnDown(); }
+        void OnMouseDrag() { GetComponent<LineDrag>().OnMove(); }
+        void OnMouseUp() { GetComponent<LineDrag>().OnUp(); }
+    }
+
     [Fact]
     public void ALineDraggedAlongItsLineFinishes()
     {
         var mask = Go<SpriteMask>("Mask");
-        var line = Go<LineDrag>("Line", mask.transform);
+        var line = Go<LineDrag>("Line", mask.transform, typeof(BoxCollider2D), typeof(Handle));
         line.finishTransform = At(Go("End", mask.transform), 3, 0).transform;
         bool finished = false;
         line.OnFinished += () => finished = true;
         StandIn.Step();
 
-        StandIn.SetMouse(Screen(Vector3.zero), true);
-        line.OnDown();
-        for (int i = 1; i <= 6 && !finished; i++)
-        {
-            StandIn.SetMouse(Screen(new Vector3(0.5f * i, 1, 0)), true);
-            line.OnMove();
-            StandIn.Step();
-        }
+        MouseDrag(Vector3.zero, new Vector3(3, 1, 0), 6);
         Assert.True(finished);
         Assert.Equal(new Vector3(3, 0, 0), line.transform.position);
-        Assert.True(mask.maskSize.x > 0);
+        Assert.Equal(new Vector2(3, 0), mask.maskSize.position);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ namespace DG.Tweening
         internal Object m_Target;
         internal float m_Delay, m_Duration, m_Start;
         internal double m_Time;
-        internal int m_Loops = 1, m_Loop, m_Frame = StandIn.s_Frame;
+        internal int m_Loops = 1, m_Loop;
         internal bool m_Relative, m_Started, m_Finished, m_Killed;
         internal Ease m_Ease = Ease.OutQuad;
         internal TweenCallback m_OnComplete;
@@ -157,12 +157,12 @@ namespace DG.Tweening
             return t;
         }
 
-        // Advances every live tween made before this frame; tweens made meanwhile wait for the next.
+        // Advances every live tween, those made earlier in this frame too; tweens made meanwhile wait for the next.
         internal static void Update(float dt)
         {
             foreach (var t in s_Tweens.ToArray())
             {
-                if (t.m_Killed || t.m_Frame == StandIn.s_Frame) continue;
+                if (t.m_Killed) continue;
                 if (t.Dead) t.Kill();
                 else if (t.Seek((float)(t.m_Time += dt))) { t.Kill(); t.Fire(); }
             }
