@@ -50,6 +50,10 @@ public class AdsTests : GameTest
             StandIn.Step();
             Assert.False(AudioListener.pause, type + " is closed");
         }
+        StandIn.Step(); // Chartboost caches its next interstitial by itself
+        Assert.True(ads.ShowAds(AdType.Crosspromotion));
+        StandIn.Step();
+        Assert.Equal(2, Log.Count(l => l == "[Ads stand-in] Chartboost interstitial shown"));
         Assert.Contains(Interstitial + "shown", Log);
         Assert.Contains("[Ads stand-in] Vungle ad REWARD-0000000 played", Log);
         Assert.Contains("didDisplayInterstitial: Default", Log); // the mend: Chartboost's display is heard

@@ -24,6 +24,7 @@ namespace ChartboostSDK
         public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial,
             didCacheInterstitial, didDisplayInterstitial;
         public static event Func<CBLocation, bool> shouldDisplayInterstitial;
+        static bool s_AutoCacheAds;
 
         static Chartboost()
         {
@@ -33,6 +34,7 @@ namespace ChartboostSDK
                 didFailToLoadInterstitial = null;
                 didDismissInterstitial = didCloseInterstitial = didClickInterstitial = didCacheInterstitial = didDisplayInterstitial = null;
                 shouldDisplayInterstitial = null;
+                s_AutoCacheAds = false;
             });
         }
 
@@ -46,8 +48,8 @@ namespace ChartboostSDK
             Later("Chartboost interstitial cached", () => didCacheInterstitial?.Invoke(location));
         }
 
-        // A blank ad is always at hand, so there is nothing to cache again.
-        public static void setAutoCacheAds(bool autoCacheAds) { }
+        // With it on, a shown interstitial is cached again once it closes.
+        public static void setAutoCacheAds(bool autoCacheAds) { s_AutoCacheAds = autoCacheAds; }
 
         public static void showInterstitial(CBLocation location)
         {
@@ -56,7 +58,11 @@ namespace ChartboostSDK
                 if (shouldDisplayInterstitial != null && !shouldDisplayInterstitial(location)) return;
                 Debug.Log("[Ads stand-in] Chartboost interstitial shown");
                 didDisplayInterstitial?.Invoke(location);
-                Later("Chartboost interstitial closed", () => didCloseInterstitial?.Invoke(location));
+                Later("Chartboost interstitial closed", () =>
+                {
+                    didCloseInterstitial?.Invoke(location);
+                    if (s_AutoCacheAds) cacheInterstitial(location);
+                });
             });
         }
 
