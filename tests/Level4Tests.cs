@@ -92,6 +92,8 @@ public class Level4Tests : GameTest
         var p = F(name).GetComponent<BaseDecoratePopupController>();
         foreach (var (b, i) in new[] { ("Pattern", 2), ("Color", 1), ("Sticker", 0) })
             Click(p.iconsParent.Find(b + "Icons").GetChild(i));
+        MouseDrag(P(p.baseDecorateItem.stickerContainer.GetChild(0)), new Vector3(1.2f, 0.6f, 0));
+        R(0.5f);
         Click(p.closeButton);
         R(0.5f);
         Assert.Null(F(name));
@@ -99,7 +101,9 @@ public class Level4Tests : GameTest
         Assert.Equal(2, d.patternSlot.displayIndex);
         Assert.Equal("Pattern2", d.pattern.sprite.name);
         Assert.Equal("Color1", d.baseDisplay.sprite.name);
-        Assert.Equal("Sticker0", d.stickerContainer.GetComponentInChildren<SpriteRenderer>().sprite.name);
+        var sticker = d.stickerContainer.GetComponentInChildren<SpriteRenderer>();
+        Assert.Equal("Sticker0", sticker.sprite.name);
+        Assert.True(Vector2.Distance(P(sticker), new Vector2(1.2f, 0.6f)) < 1e-4f); // where it was dropped, not the centre
     }
 
     [Fact]

@@ -47,7 +47,7 @@ public class BaseDecoratePopupController : BasePopUp
         sticker.transform.SetParent(baseDecorateItem.stickerContainer, false);
         sticker.AddComponent<SpriteRenderer>().sprite = icon.GetComponent<Image>().sprite;
         sticker.AddComponent<BoxCollider2D>();
-        sticker.AddComponent<SpriteDrag>();
+        sticker.AddComponent<SpriteDrag>().OnEndDragAction += drag => drag.EndDragAndBackPosition(drag.transform.position);
         m_Decorated = true;
     }
 
