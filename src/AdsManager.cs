@@ -169,6 +169,7 @@ public class AdsManager : MonoBehaviour
         {
             Debug.Log("AdsManager--->Interstitial Closed");
             _interstitials.Remove(interstitial);
+            interstitial.Destroy();
             OnAdsClose(AdType.Admob_InterstitialId);
         };
         interstitial.OnAdOpening += delegate(object sender, EventArgs e)
@@ -463,7 +464,11 @@ public class AdsManager : MonoBehaviour
         switch (type)
         {
             case AdType.Admob_BannerId:
-                _bannerView.Destroy();
+                if (_bannerView != null)
+                {
+                    _bannerView.Destroy();
+                }
+                _bannerView = null;
                 break;
 
             case AdType.Admob_InterstitialId:

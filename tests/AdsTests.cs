@@ -136,6 +136,7 @@ public class AdsTests : GameTest
     {
         var ads = Preloaded();
         ads.RemoveAllAds();
+        ads.RemoveAd(AdType.Admob_BannerId); // already gone: nothing left to remove
         Assert.Contains(Banner + "destroyed", Log);
         Assert.Contains(Interstitial + "destroyed", Log);
         Assert.False(ads.ShowAds(AdType.Admob_InterstitialId));
