@@ -45,11 +45,11 @@ public class TriggerListener : MonoBehaviour
 
     void Start()
     {
-        m_targetListenColliders = targetListenColliders.ToList<Collider2D>();
+        m_targetListenColliders = targetListenColliders.Union(m_targetListenColliders ?? new List<Collider2D>()).ToList<Collider2D>();
         if (triggerOnce)
         {
             foreach(var li in m_targetListenColliders){
-                triggerStatus.Add(li, false);
+                triggerStatus[li] = false;
             }
         }
     }
@@ -126,6 +126,7 @@ public class TriggerListener : MonoBehaviour
     public void removeListenCollider(Collider2D collider)
     {
         m_targetListenColliders.Remove(collider);
+        triggerStatus.Remove(collider);
     }
 
     // warning code, unity 5.x later warning !!

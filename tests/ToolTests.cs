@@ -191,6 +191,9 @@ public class ToolTests : GameTest
         listener.callBack.onTriggerEnter2D.AddListener(() => heard.Add("enter"));
         listener.callBack.onTriggerStay2D.AddListener(() => heard.Add("stay"));
         listener.callBack2O.onTriggerExit2D.AddListener((other, self) => heard.Add("exit " + other.name));
+        var cube = At(Go("Cube", null, typeof(BoxCollider2D)), 5, 0).GetComponent<Collider2D>();
+        listener.addCollider(ball.GetComponent<Collider2D>()); // as another component's Awake would
+        listener.addCollider(cube);
         StandIn.Step();
 
         for (int i = 0; i < 2; i++)
@@ -201,6 +204,8 @@ public class ToolTests : GameTest
             ball.transform.position = new Vector3(5, 0, 0);
             StandIn.Step();
         }
-        Assert.Equal(new[] { "enter", "stay", "exit Ball", "stay", "exit Ball" }, heard);
+        cube.transform.position = Vector3.zero;
+        StandIn.Step();
+        Assert.Equal(new[] { "enter", "stay", "exit Ball", "stay", "exit Ball", "enter" }, heard);
     }
 }
