@@ -142,6 +142,10 @@ public class ToolTests : GameTest
         Assert.Empty(heard.Got);
         page.SendMessage("OnUnlockContents");
         ui.ShowSecondBar(0);
+        StandIn.Step();
+        ui.ShowSecondBar(0); // again while it slides in
+        StandIn.Run(1f);
+        Assert.Equal(Vector2.zero, ui.secondBar.anchoredPosition);
         Click(icon);
         Click(ui.secondBar.Find("ConfirmBtn"));
         Assert.Equal(new object[] { icon.gameObject, "confirmed" }, heard.Got);

@@ -102,9 +102,9 @@ public class BaseGameUIController : MonoBehaviour
                 m_CurrentChoice = bar.name.Substring(0, bar.name.Length - 5);
         }
         secondBar.gameObject.SetActive(true);
+        secondBar.DOKill(true);
         Vector2 pos = secondBar.anchoredPosition;
         secondBar.anchoredPosition = new Vector2(pos.x + 300, pos.y);
-        secondBar.DOKill();
         secondBar.DOAnchorPosX(pos.x, 0.5f).SetEase(Ease.OutBack);
     }
 

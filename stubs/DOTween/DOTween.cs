@@ -227,11 +227,11 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static int DOKill(this Component target)
+        public static int DOKill(this Component target, bool complete = false)
         {
             int n = 0;
             foreach (var t in s_Tweens.ToArray())
-                if (ReferenceEquals(t.m_Target, target)) { t.Kill(); n++; }
+                if (ReferenceEquals(t.m_Target, target)) { t.Kill(complete); n++; }
             return n;
         }
 
