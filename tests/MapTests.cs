@@ -80,7 +80,9 @@ public class MapTests : GameTest
         var popup = GameObject.Find("SceneLockPopUp").GetComponent<SceneLockPopUp>();
 
         Click(popup.buyButton);
+        Click(popup.buyButton); // again while it pops
         StandIn.Run(1f);
+        Assert.Equal(Vector3.one, popup.buyButton.transform.localScale);
         Assert.True(popup);
         Assert.False(view.gameObject.activeSelf);
         Assert.True(icon.isLocked);

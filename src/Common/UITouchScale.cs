@@ -9,10 +9,16 @@ public class UITouchScale : MonoBehaviour, IPointerDownHandler, IPointerClickHan
     public UnityEvent onTouchDown = new UnityEvent();
     public UnityEvent onTouchClick = new UnityEvent();
 
+    Vector3 m_Scale;
+
+    void Awake()
+    {
+        m_Scale = transform.localScale;
+    }
+
     public void OnPointerDown(PointerEventData eventData)
     {
-        Vector3 scale = transform.localScale;
-        transform.DOScale(scale * 1.1f, 0.1f).OnComplete(() => transform.DOScale(scale, 0.1f));
+        transform.DOScale(m_Scale * 1.1f, 0.1f).OnComplete(() => transform.DOScale(m_Scale, 0.1f));
         onTouchDown.Invoke();
     }
 
