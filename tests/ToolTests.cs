@@ -84,6 +84,7 @@ public class ToolTests : GameTest
         var target = Target("Stain", null, 2, 0);
         var slot = target.gameObject.AddComponent<Slot>();
         var tool = Tool(Ui("Slot"), "PaperTool", -4, 0, target);
+        tool.tool_use_go = Go("Use", tool.transform);
         bool done = false;
         tool.onHoverCollisionsEvt.AddListener(() => CommonToolLogicManager.Instance.HandleEraseSlot(tool, () => done = true, 0.25f, true));
         StandIn.Step();
@@ -94,6 +95,7 @@ public class ToolTests : GameTest
         DragUI(tool, new Vector3(2, 0, 0), 1, 1, false);
         Assert.Equal(-1, slot.displayIndex);
         Assert.False(target.enabled);
+        Assert.False(tool.tool_use_go.activeSelf); // still held over the target, but done with it
         Assert.False(done);
         StandIn.Run(0.6f);
         Assert.True(done);

@@ -78,7 +78,7 @@ public class CollisionTriggerTool : MonoBehaviour
         onHoverCollisionsEvt.Invoke();
     }
 
-    void HoverOut()
+    public void HoverOut()
     {
         m_IsHover = false;
         if (tool_use_go)

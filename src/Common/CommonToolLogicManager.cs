@@ -72,6 +72,7 @@ public class CommonToolLogicManager
 
         tool.RemoveCurrentCollider(() =>
         {
+            tool.HoverOut();
             tool.SetDragEnable(false);
             Action<UGUIDrag> back = null;
             back = drag =>
