@@ -29,7 +29,7 @@ public class KillMouthBugPopupController : BasePopUp {
         touch.transform.DOScale(Vector3.one * 1.2f,0.2f).OnComplete(delegate {
             touch.transform.DOShakePosition(0.2f,new Vector3(50,10,0)).OnComplete(delegate {
                 touch.transform.DOLocalRotate(new Vector3(0,0,720),0.5f).SetRelative(true);
-                touch.transform.DOScale(new Vector3(0,0,0),0.5f).SetRelative(true).OnComplete(delegate {
+                touch.transform.DOScale(new Vector3(0,0,0),0.5f).OnComplete(delegate {
                     DestroyImmediate(touch.gameObject);
                     CheckIfGameFinish();
                 });
