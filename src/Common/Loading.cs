@@ -9,6 +9,7 @@ public class Loading : MonoBehaviour
 
     public static void Create(string sceneName, float delay = 0f)
     {
+        Remove();
         var go = new GameObject("Loading");
         DontDestroyOnLoad(go);
         m_Current = go.AddComponent<Loading>();
