@@ -17,8 +17,8 @@ namespace Level5
 
             Instance = this;
 
-            uiController = baseGameUIController.GetComponent<GameUIController>() as GameUIController;
-            gameViewController = baseGameViewController.GetComponent<GameViewController>() as GameViewController;
+            uiController = baseGameUIController.GetComponent<GameUIController>();
+            gameViewController = baseGameViewController.GetComponent<GameViewController>();
         }
 
         protected override void Init()
