@@ -11,7 +11,7 @@ namespace Level1
 
 public class GameViewController : BaseGameViewController
 {
-	[SpaceAttribute]
+	[Space]
 	public LevelStartStory startStory;
     public LevelFinishStory finishStory;
     public SpriteDragHoverListener[] dragProducts;
@@ -19,7 +19,7 @@ public class GameViewController : BaseGameViewController
     public Collider2D scanAreaTarget;
     public CollisionTriggerTool[] itemTools;
 
-    [HeaderAttribute("购物车放置商品个数")]
+    [Header("购物车放置商品个数")]
     public int collectProductCount = 6;
     public RectTransform bottomDragTools;
     private int placeDoneCount;
@@ -73,8 +73,8 @@ public class GameViewController : BaseGameViewController
             armature.Find("slots/1_cargo").GetComponent<Slot>().displayIndex = randomToolDisplayIndex[i];
             armature.Find("slots/2_shadow").GetComponent<Slot>().displayIndex = -1;
 
-            var _HandleTarget = armature.gameObject.AddComponent<HandleTarget>();
-            _HandleTarget.userInteger = randomToolDisplayIndex[i];
+            var handleTarget = armature.gameObject.AddComponent<HandleTarget>();
+            handleTarget.userInteger = randomToolDisplayIndex[i];
         }
 
         for (int i = 0; i < dragProducts.Length; i++)
@@ -95,8 +95,8 @@ public class GameViewController : BaseGameViewController
                 shadowSlot.displayIndex = -1;
             }
 
-            var _HandleTarget = armature.gameObject.AddComponent<HandleTarget>();
-            _HandleTarget.userInteger = randomDisplayIndex[i];
+            var handleTarget = armature.gameObject.AddComponent<HandleTarget>();
+            handleTarget.userInteger = randomDisplayIndex[i];
 		}
     }
 
@@ -105,8 +105,8 @@ public class GameViewController : BaseGameViewController
         for (int i = 0; i < itemTools.Length; i++)
         {
             Transform armature = itemTools[i].GetComponentInChildren<Armature>().transform;
-            var _HandleTarget = armature.GetComponent<HandleTarget>();
-            if (_HandleTarget.userInteger == displayIndex)
+            var handleTarget = armature.GetComponent<HandleTarget>();
+            if (handleTarget.userInteger == displayIndex)
 			{
                 return true;
 			}
@@ -421,8 +421,8 @@ public class GameViewController : BaseGameViewController
             armature.transform.Find("slots/1_cargo").GetComponent<Slot>().displayIndex = collectedProductsOrder[i];
             armature.transform.Find("slots/2_shadow").GetComponent<Slot>().displayIndex = -1;
 
-            var _HandleTarget = instanceHover.gameObject.AddComponent<HandleTarget>();
-            _HandleTarget.userInteger = collectedProductsOrder[i];
+            var handleTarget = instanceHover.gameObject.AddComponent<HandleTarget>();
+            handleTarget.userInteger = collectedProductsOrder[i];
         }
 
         view2MainArmature.PlayAnimation("5walk1", delegate {
@@ -549,7 +549,7 @@ public class GameViewController : BaseGameViewController
             moneyDragHover.transform.localScale = Vector3.zero;
             moneyDragHover.transform.DOScale(Vector3.one, 0.5f).SetDelay(i * 0.2f);
 
-            moneyDragHover.callBack.OnPickEvent.AddListener(delegate(GameObject GameObject) {
+            moneyDragHover.callBack.OnPickEvent.AddListener(delegate(GameObject money) {
 
                 LevelPageManager.Instance.uiController.HideHandTip();
             });
