@@ -52,7 +52,6 @@ public class MakeHairMaskPopupController : BasePopUp
             txtTrans.gameObject.SetActive(false);
 
         tool.SetDragEnable(false);
-        Vector3 startPos = (current.position);
         Armature toolArmature = tool.GetComponentInChildren<Armature>();
         Vector3 endPos = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
         endPos += new Vector3(0.2f, 1.2f, 0f);
@@ -95,7 +94,6 @@ public class MakeHairMaskPopupController : BasePopUp
             txtTrans.gameObject.SetActive(false);
 
         tool.SetDragEnable(false);
-        Vector3 startPos = (current.position);
         Armature toolArmature = tool.GetComponentInChildren<Armature>();
         Vector3 endPos = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
         endPos += new Vector3(-0.5f, 1.8f, 0f);
@@ -136,7 +134,6 @@ public class MakeHairMaskPopupController : BasePopUp
             txtTrans.gameObject.SetActive(false);
 
         tool.SetDragEnable(false);
-        Vector3 startPos = (current.position);
         Armature toolArmature = tool.GetComponentInChildren<Armature>();
         Vector3 endPos = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
         endPos += new Vector3(0.3f, 2.2f, 0f);
@@ -179,7 +176,6 @@ public class MakeHairMaskPopupController : BasePopUp
             txtTrans.gameObject.SetActive(false);
 
         tool.SetDragEnable(false);
-        Vector3 startPos = (current.position);
         Vector3 endPos = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
 
         BlockLayer.Show("BlockLayer2");
@@ -219,7 +215,6 @@ public class MakeHairMaskPopupController : BasePopUp
         }
 
         isOnStir = true;
-        Vector3 startPos = (current.position);
         mainArmature.animator.speed = 0.5f;
 
 

@@ -31,11 +31,9 @@ public class MakeCushionPopupController : BasePopUp {
     {
         var count = 0.05f;
 
-        Transform colliderTrans = tool.currentCollider.transform;
         var bone = tool.currentCollider.transform.parent.GetComponent<Slot>();
         var color = bone.color;
         color.a += count;
-        var percent = color.a / 1;
 
         if(color.a >= 1){
             color.a = 1;

@@ -109,7 +109,6 @@ namespace Level2
 		//给头发贴面膜
 		public void OnTool1HairMaskHover (CollisionTriggerTool tool)
 		{
-			Transform targetCollider = tool.currentCollider.transform;
 			showerCapTool = allToolsDic ["ShowerCapTool"].GetComponent<CollisionTriggerTool> ();
 
 			CommonToolLogicManager.Instance.HandleEraseSlot (tool, () => {

@@ -127,8 +127,6 @@ namespace Level5
         #region toolPaper
         public void OnTool2PaperHover(CollisionTriggerTool tool)
         {
-            Transform target = tool.currentCollider.transform;
-
             CommonToolLogicManager.Instance.HandleEraseSlot(tool, () =>
             {
                 LevelPageManager.Instance.PlayQuanpingsmallParticleAt(new Vector3(0f, 0f, 0f));
@@ -140,8 +138,6 @@ namespace Level5
         #region toolSwap
         public void OnTool3SwapHover(CollisionTriggerTool tool)
         {
-            Transform target = tool.currentCollider.transform;
-
             CommonToolLogicManager.Instance.HandleDisplaySlot(tool, () =>
             {
                 LevelPageManager.Instance.PlayQuanpingsmallParticleAt(new Vector3(0f, 0f, 0f));
@@ -162,7 +158,6 @@ namespace Level5
 
             AudioManager.Instance.PlaySoundEffect("band_aid", volume: 1);
 
-            Transform target = tool.currentCollider.transform;
             CommonToolLogicManager.Instance.HandleMoveToTarget(tool, () =>
             {
                 tool.drager.BackPosition(UGUIDrag.DragBackEffect.TweenScale, 0.5f);
