@@ -29,11 +29,11 @@ public class MakeCushionPopupController : BasePopUp {
 
     public void OnToolPenHover(CollisionTriggerTool tool)
     {
-        var count = 0.05f;
+        var step = 0.05f;
 
-        var bone = tool.currentCollider.transform.parent.GetComponent<Slot>();
-        var color = bone.color;
-        color.a += count;
+        var slot = tool.currentCollider.transform.parent.GetComponent<Slot>();
+        var color = slot.color;
+        color.a += step;
 
         if(color.a >= 1){
             color.a = 1;
@@ -55,7 +55,7 @@ public class MakeCushionPopupController : BasePopUp {
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
         }
 
-        bone.color = color;
+        slot.color = color;
     }
 
     public void OnToolScissorHover(CollisionTriggerTool tool)
@@ -82,17 +82,17 @@ public class MakeCushionPopupController : BasePopUp {
             AudioManager.Instance.PlaySoundEffect("clip");
         }
 
-        var count = 0.02f;
-        var bone = tool.currentCollider.transform.GetComponentInParent<Slot>();
-        var color = bone.color;
-        color.r -= count;
-        color.g -= count;
-        color.b -= count;
+        var step = 0.02f;
+        var slot = tool.currentCollider.transform.GetComponentInParent<Slot>();
+        var color = slot.color;
+        color.r -= step;
+        color.g -= step;
+        color.b -= step;
 
         if(color.r <= 0){
             color = Color.black;
 
-            wireSlots.Add(bone);
+            wireSlots.Add(slot);
 
             tool.RemoveCurrentCollider(()=>{
             tool.drager.BackPosition();
@@ -113,7 +113,7 @@ public class MakeCushionPopupController : BasePopUp {
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
         }
 
-        bone.color = color;
+        slot.color = color;
     }
 
     private void ShowHandTip(Vector3 startPos, Vector3 endPos , float during, int loopCount)

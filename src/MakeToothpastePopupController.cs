@@ -44,11 +44,11 @@ public class MakeToothpastePopupController : BasePopUp
 
     private void OnItemHover(CollisionTriggerTool tool)
     {
-        var toolTran = tool.currentCollider.transform;
-        var toolIndicator = toolTran.Find("UIArrow");
+        var colliderTrans = tool.currentCollider.transform;
+        var toolIndicator = colliderTrans.Find("UIArrow");
         toolIndicator.gameObject.SetActive(false);
 
-        var demo = toolTran.Find("Container/ItemDemo");
+        var demo = colliderTrans.Find("Container/ItemDemo");
         var demoCopy = Instantiate(demo);
         demoCopy.SetParent(demo.parent);
         demoCopy.gameObject.SetActive(true);

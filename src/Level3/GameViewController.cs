@@ -322,16 +322,16 @@ namespace Level3
                 drag.SetDragEnable(false);
             }
 
-            var _image = t.GetComponent<UnityEngine.UI.Image>();
-            if(_image){
-                _image.raycastTarget = false;
+            var image = t.GetComponent<UnityEngine.UI.Image>();
+            if(image){
+                image.raycastTarget = false;
             }
 
             StartCoroutine(DelayCallBack(0.2f, ()=>{
                 t.SendMessage("OnComplete");
 
-                if(_image){
-                    _image.raycastTarget = true;
+                if(image){
+                    image.raycastTarget = true;
                 }
 
                 int count = 0;

@@ -201,9 +201,9 @@ namespace Level4
         void OnDecorateTableDone(BaseDecoratePopupController controller){
             BaseDecorateItem baseItem = tableBaseDecorateItem;
             AudioManager.Instance.PlaySoundEffect("place");
-            baseItem.transform.transform.gameObject.SetActive(true);
+            baseItem.gameObject.SetActive(true);
             RenderTexturePainter painter = baseItem.GetComponentInChildren<RenderTexturePainter>();
-            Transform StickerContainer = baseItem.transform.Find("StickerContainer");
+            Transform stickerContainer = baseItem.transform.Find("StickerContainer");
             if(!painter.isInited){
                 painter.Init();
             }
@@ -213,9 +213,9 @@ namespace Level4
             baseItem.patternSlot.displayIndex = controller.baseDecorateItem.patternSlot.displayIndex;
 
             List<GameObject> childs = new List<GameObject>();
-            for (int i = 0; i < StickerContainer.childCount; i++)
+            for (int i = 0; i < stickerContainer.childCount; i++)
             {
-                childs.Add(StickerContainer.GetChild(i).gameObject);
+                childs.Add(stickerContainer.GetChild(i).gameObject);
             }
             for (int i = 0; i < childs.Count; i++)
             {
@@ -231,11 +231,11 @@ namespace Level4
                 DestroyImmediate(item.GetComponent<Collider2D>());
                 DestroyImmediate(item.GetComponent<SpriteDrag>());
             }
-            Transform item_ = Instantiate(stickerForReward);
+            Transform stickerCopy = Instantiate(stickerForReward);
 
-            item_.parent = StickerContainer;
-            item_.localScale = Vector3.one;
-            item_.localPosition = Vector3.zero;
+            stickerCopy.parent = stickerContainer;
+            stickerCopy.localScale = Vector3.one;
+            stickerCopy.localPosition = Vector3.zero;
 
 
             LevelPageManager.Instance.PlayQuanpingsmallParticleAt(transform);
@@ -335,9 +335,9 @@ namespace Level4
         }
         void OnDecoratePlaneDone(BaseDecoratePopupController controller){
             BaseDecorateItem baseItem = planeBaseDecorateItem;
-            baseItem.transform.transform.gameObject.SetActive(true);
+            baseItem.gameObject.SetActive(true);
             RenderTexturePainter painter = baseItem.GetComponentInChildren<RenderTexturePainter>();
-            Transform StickerContainer = baseItem.transform.Find("StickerContainer");
+            Transform stickerContainer = baseItem.transform.Find("StickerContainer");
             if(!painter.isInited){
                 painter.Init();
             }
@@ -347,9 +347,9 @@ namespace Level4
             baseItem.patternSlot.displayIndex = controller.baseDecorateItem.patternSlot.displayIndex;
             baseItem.colorSlot.displayIndex = controller.baseDecorateItem.colorSlot.displayIndex;
             List<GameObject> childs = new List<GameObject>();
-            for (int i = 0; i < StickerContainer.childCount; i++)
+            for (int i = 0; i < stickerContainer.childCount; i++)
             {
-                childs.Add(StickerContainer.GetChild(i).gameObject);
+                childs.Add(stickerContainer.GetChild(i).gameObject);
             }
             for (int i = 0; i < childs.Count; i++)
             {
@@ -366,11 +366,11 @@ namespace Level4
                 DestroyImmediate(item.GetComponent<Collider2D>());
                 DestroyImmediate(item.GetComponent<SpriteDrag>());
             }
-            Transform item_ = Instantiate(stickerForReward);
+            Transform stickerCopy = Instantiate(stickerForReward);
             
-            item_.parent = StickerContainer;
-            item_.localScale = Vector3.one;
-            item_.localPosition = Vector3.zero;
+            stickerCopy.parent = stickerContainer;
+            stickerCopy.localScale = Vector3.one;
+            stickerCopy.localPosition = Vector3.zero;
 
 
            
