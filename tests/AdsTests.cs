@@ -56,7 +56,7 @@ public class AdsTests : GameTest
         Assert.Equal(2, Log.Count(l => l == "[Ads stand-in] Chartboost interstitial shown"));
         Assert.Contains(Interstitial + "shown", Log);
         Assert.Contains("[Ads stand-in] Vungle ad REWARD-0000000 played", Log);
-        Assert.Contains("didDisplayInterstitial: Default", Log); // the mend: Chartboost's display is heard
+        Assert.Contains("didDisplayInterstitial: Default", Log); // Chartboost's display is heard
     }
 
     [Fact]
