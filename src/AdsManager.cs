@@ -539,8 +539,8 @@ public class AdsManager : MonoBehaviour
         PluginManager.Instance.OnAdsCollapsed(type);
     }
 
-    private void OnAdsReward(string placementID, bool isSkip)
+    private void OnAdsReward(string placementID, bool isCompletedView)
     {
-        PluginManager.Instance.OnRewarded(isSkip);
+        PluginManager.Instance.OnRewarded(isCompletedView);
     }
 }

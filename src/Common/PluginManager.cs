@@ -45,11 +45,11 @@ public class PluginManager
         AudioListener.pause = false;
     }
 
-    public void OnRewarded(bool isSkip)
+    public void OnRewarded(bool isCompletedView)
     {
         if (OnRewardedEvent != null)
         {
-            OnRewardedEvent(isSkip);
+            OnRewardedEvent(isCompletedView);
         }
     }
 
