@@ -33,8 +33,8 @@ public class KillMouthBugPopupController : BasePopUp {
                     DestroyImmediate(touch.gameObject);
                     CheckIfGameFinish();
                 });
-                int num = UnityEngine.Random.Range(1, 3);
-                string audio = "kill" + num;
+                int soundIndex = UnityEngine.Random.Range(1, 3);
+                string audio = "kill" + soundIndex;
                 AudioManager.Instance.PlaySoundEffect(audio);
             });
             

@@ -411,18 +411,18 @@ namespace Level4
                 if(img){
                     img.raycastTarget = true;
                 }
-                int num = 0;
+                int count = 0;
                 foreach (UIToolCompleteCheck check in checkTools)
                 {
                     if(check.Complete){
-                        num++;
+                        count++;
                     }
                 }
-                if(checkTools.Count == num){
+                if(checkTools.Count == count){
                     OnAllToolsDone();
                 }else{ 
                     if(useToolInOrder){
-                        UIToolCompleteCheck nextCheck =  checkTools[num];
+                        UIToolCompleteCheck nextCheck =  checkTools[count];
                         nextCheck.SetTouchEnable(true);
                     }
                 }
